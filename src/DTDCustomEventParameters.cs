@@ -39,9 +39,9 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 Log.Error(this, ErrorLogs.KeyCannotBeEmpty());
                 return false;
             }
-            // Counts every stored key, so once the limit is reached even replacing an existing key
-            // is refused and logged.
-            if (parameters.Count >= RestrictionParameters.CustomEventParametersMaxCount)
+            // Once the limit is reached a new key is refused and logged; replacing a stored key
+            // still goes through.
+            if (!parameters.ContainsKey(key) && parameters.Count >= RestrictionParameters.CustomEventParametersMaxCount)
             {
                 Log.Error(this, ErrorLogs.CustomEventParametersLimitIsReached(RestrictionParameters.CustomEventParametersMaxCount));
                 return false;

@@ -1,0 +1,8 @@
+using LansaVan.Core.External.Dependencies.Providers;
+
+namespace LansaVan.Analytics.Providers
+{
+    internal class LifecycleProvider : ILifecycleProvider
+    {
+    }
+}

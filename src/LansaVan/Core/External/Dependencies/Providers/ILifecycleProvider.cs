@@ -1,0 +1,6 @@
+namespace LansaVan.Core.External.Dependencies.Providers
+{
+    internal interface ILifecycleProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace LansaVan.Core.External.Modules.ABTests
+{
+    internal enum ERemoteConfigChangeResult
+    {
+        Success,
+        Failure
+    }
+}

@@ -1,0 +1,9 @@
+namespace LansaVan.Core.External.Modules.ABTests
+{
+    internal enum ERemoteConfigReceiveResult
+    {
+        Success,
+        Failure,
+        Empty
+    }
+}

@@ -1,0 +1,8 @@
+namespace LansaVan.Core.External.Modules.Analytics
+{
+    internal enum EAccrualType
+    {
+        EARNED,
+        BOUGHT
+    }
+}

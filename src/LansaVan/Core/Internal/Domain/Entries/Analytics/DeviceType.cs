@@ -1,0 +1,7 @@
+namespace LansaVan.Core.Internal.Domain.Entries.Analytics
+{
+    internal enum DeviceType
+    {
+        Console
+    }
+}

@@ -1,0 +1,7 @@
+namespace LansaVan.Core.Internal.Managers
+{
+    internal interface ICoppaManager
+    {
+        void CoppaControlEnable();
+    }
+}

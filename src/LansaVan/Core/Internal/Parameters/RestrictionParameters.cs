@@ -1,0 +1,7 @@
+namespace LansaVan.Core.Internal.Parameters
+{
+    internal static class RestrictionParameters
+    {
+        public const int CustomEventParametersMaxCount = 20;
+    }
+}
