@@ -1,7 +1,17 @@
 using System;
 using System.IO;
 using System.Linq;
+using LansaVan.Analytics.Unity;
+using LansaVan.Analytics.UnityWrapper.Windows.Dependencies;
+using LansaVan.Core.External.Dependencies.Database;
+using LansaVan.Core.External.Dependencies.Providers;
+using LansaVan.Core.External.Dependencies.Settings;
 using LansaVan.Core.External.Resources;
+using LansaVan.Core.External.Tools.Dispatcher;
+using LansaVan.Core.External.Tools.Inject;
+using LansaVan.Core.Internal.Managers;
+using LansaVan.Core.Internal.Migrations;
+using LansaVan.Core.Internal.Networks;
 using LansaVan.Core.Internal.Parameters;
 using Xunit;
 
@@ -9,6 +19,19 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Tests
 {
     public class WrapperTests : SdkTest
     {
+        [Fact]
+        public void Every_bound_interface_resolves_to_one_shared_instance()
+        {
+            DependenciesLoader.EnsureLoaded();
+            var types = new[]
+            {
+                typeof(IHttpTransportClient), typeof(ISdkMigrationReader), typeof(ILifecycleProvider), typeof(IDeviceProvider),
+                typeof(IDisplayProvider), typeof(IStorageSettings), typeof(IDatabase), typeof(ICoppaManager),
+                typeof(IUnityMigrationDataParser), typeof(IMainThreadDispatcher)
+            };
+            Assert.All(types, type => Assert.Same(CoreInjectKernel.Kernel.Get(type), CoreInjectKernel.Kernel.Get(type)));
+        }
+
         [Fact]
         public void Logging_passes_the_messages_within_the_level_to_the_handler_or_the_console()
         {

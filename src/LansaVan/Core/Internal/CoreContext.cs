@@ -16,7 +16,7 @@ namespace LansaVan.Core.Internal
 {
     /// <summary>
     /// The serial queue that every call touching the SDK's state goes through, and that state.
-    /// Members other than the Enqueue, Query and Execute methods are called only from the queue.
+    /// Members other than Enqueue, Query, Execute and Record are called only from the queue.
     /// </summary>
     internal sealed class CoreContext
     {

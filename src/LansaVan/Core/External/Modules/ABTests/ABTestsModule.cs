@@ -26,8 +26,6 @@ namespace LansaVan.Core.External.Modules.ABTests
             Ensure.ArgumentNotNull(context, "context");
 
             this.context = context;
-            RemoteConfigWaiting = 10;
-            GroupDefinitionWaiting = 10;
         }
 
         /// <summary>
@@ -40,12 +38,12 @@ namespace LansaVan.Core.External.Modules.ABTests
         /// <summary>
         /// The most seconds the start waits for the experiment's keys.
         /// </summary>
-        public double RemoteConfigWaiting { get; set; }
+        public double RemoteConfigWaiting { get; set; } = 10;
 
         /// <summary>
         /// The most seconds the start waits for the group's values.
         /// </summary>
-        public double GroupDefinitionWaiting { get; set; }
+        public double GroupDefinitionWaiting { get; set; } = 10;
 
         public Action<ERemoteConfigReceiveResult> OnRemoteConfigReceive { get; set; }
 

@@ -10,12 +10,7 @@ namespace LansaVan.Core.External.Modules.Manage
         private volatile string customUrl;
         private volatile string proxyUrl;
 
-        public ManageModule()
-        {
-            SdkVersion = "1.0.0";
-        }
-
-        public string SdkVersion { get; set; }
+        public string SdkVersion { get; set; } = "1.0.0";
 
         /// <summary>
         /// The older SDK's data of this version is not migrated.
