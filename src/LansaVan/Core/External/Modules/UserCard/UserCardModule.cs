@@ -51,7 +51,7 @@ namespace LansaVan.Core.External.Modules.UserCard
 
         public void Unset(string[] keys)
         {
-            if (keys == null || keys.Length == 0)
+            if (keys.Length == 0)
             {
                 return;
             }
