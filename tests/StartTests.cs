@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -52,6 +53,8 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Tests
             var deviceId = await Start();
             Assert.True(Guid.TryParse(deviceId, out _));
             Assert.True(File.Exists(Path.Combine(DTDAnalytics.SdkFolderPath, "lansavan.db")));
+            var init = Server.Received("init").Last(body => (string)body["deviceId"] == deviceId);
+            Assert.Equal("Desktop", (string)init["device"]["deviceType"]);
             DTDAnalytics.SetApplicationVersion("3.1");
             DTDAnalytics.SetSdkVersion("2.0.0");
             Assert.Equal("2.0.0", DTDAnalytics.GetSdkVersion());

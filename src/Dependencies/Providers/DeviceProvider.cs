@@ -96,7 +96,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Dependencies.Providers {
         }
 
         public DeviceType GetDeviceType() {
-            return DeviceType.Console;
+            return DeviceType.Desktop;
         }
 
 

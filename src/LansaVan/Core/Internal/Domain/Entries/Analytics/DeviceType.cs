@@ -2,6 +2,6 @@ namespace LansaVan.Core.Internal.Domain.Entries.Analytics
 {
     internal enum DeviceType
     {
-        Console
+        Desktop
     }
 }
