@@ -10,12 +10,12 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
     {
         private object value;
 
-        private DTDRemoteConfigSource localSource;
+        private DTDRemoteConfigSource source;
 
         internal DTDRemoteConfigValue(object value, DTDRemoteConfigSource source)
         {
             this.value = value;
-            this.localSource = source;
+            this.source = source;
         }
 
         /// <summary>
@@ -71,15 +71,15 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 object obj = this.value;
                 if (obj is short)
                 {
-                    return global::System.Convert.ToSingle(((short)obj));
+                    return global::System.Convert.ToSingle((short)obj);
                 }
                 if (obj is int)
                 {
-                    return global::System.Convert.ToSingle(((int)obj));
+                    return global::System.Convert.ToSingle((int)obj);
                 }
                 if (obj is long)
                 {
-                    return global::System.Convert.ToSingle(((long)obj));
+                    return global::System.Convert.ToSingle((long)obj);
                 }
                 if (obj is float)
                 {
@@ -87,12 +87,11 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 }
                 if (obj is double)
                 {
-                    double number = (double)obj;
-                    return global::System.Convert.ToSingle(number);
+                    return global::System.Convert.ToSingle((double)obj);
                 }
                 if (obj is bool)
                 {
-                    return global::System.Convert.ToSingle(((bool)obj));
+                    return global::System.Convert.ToSingle((bool)obj);
                 }
                 string s = obj as string;
                 if (s != null)
@@ -115,15 +114,15 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 object obj = this.value;
                 if (obj is short)
                 {
-                    return global::System.Convert.ToDouble(((short)obj));
+                    return global::System.Convert.ToDouble((short)obj);
                 }
                 if (obj is int)
                 {
-                    return global::System.Convert.ToDouble(((int)obj));
+                    return global::System.Convert.ToDouble((int)obj);
                 }
                 if (obj is long)
                 {
-                    return global::System.Convert.ToDouble(((long)obj));
+                    return global::System.Convert.ToDouble((long)obj);
                 }
                 if (obj is float)
                 {
@@ -135,7 +134,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 }
                 if (obj is bool)
                 {
-                    return global::System.Convert.ToDouble(((bool)obj));
+                    return global::System.Convert.ToDouble((bool)obj);
                 }
                 string s = obj as string;
                 if (s != null)
@@ -167,11 +166,11 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 }
                 if (obj is int)
                 {
-                    return global::System.Convert.ToInt16(((int)obj));
+                    return global::System.Convert.ToInt16((int)obj);
                 }
                 if (obj is long)
                 {
-                    return global::System.Convert.ToInt16(((long)obj));
+                    return global::System.Convert.ToInt16((long)obj);
                 }
                 if (obj is float)
                 {
@@ -179,12 +178,11 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 }
                 if (obj is double)
                 {
-                    double number = (double)obj;
-                    return global::System.Convert.ToInt16(number);
+                    return global::System.Convert.ToInt16((double)obj);
                 }
                 if (obj is bool)
                 {
-                    return global::System.Convert.ToInt16(((bool)obj));
+                    return global::System.Convert.ToInt16((bool)obj);
                 }
                 string s = obj as string;
                 if (s != null)
@@ -211,7 +209,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 object obj = this.value;
                 if (obj is short)
                 {
-                    return (int)((short)obj);
+                    return (short)obj;
                 }
                 if (obj is int)
                 {
@@ -219,7 +217,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 }
                 if (obj is long)
                 {
-                    return global::System.Convert.ToInt32(((long)obj));
+                    return global::System.Convert.ToInt32((long)obj);
                 }
                 if (obj is float)
                 {
@@ -227,12 +225,11 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 }
                 if (obj is double)
                 {
-                    double number = (double)obj;
-                    return global::System.Convert.ToInt32(number);
+                    return global::System.Convert.ToInt32((double)obj);
                 }
                 if (obj is bool)
                 {
-                    return global::System.Convert.ToInt32(((bool)obj));
+                    return global::System.Convert.ToInt32((bool)obj);
                 }
                 string s = obj as string;
                 if (s != null)
@@ -259,11 +256,11 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 object obj = this.value;
                 if (obj is short)
                 {
-                    return (long)((short)obj);
+                    return (short)obj;
                 }
                 if (obj is int)
                 {
-                    return (long)((int)obj);
+                    return (int)obj;
                 }
                 if (obj is long)
                 {
@@ -271,16 +268,15 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 }
                 if (obj is float)
                 {
-                    return global::System.Convert.ToInt64(((float)obj));
+                    return global::System.Convert.ToInt64((float)obj);
                 }
                 if (obj is double)
                 {
-                    double number = (double)obj;
-                    return global::System.Convert.ToInt64(number);
+                    return global::System.Convert.ToInt64((double)obj);
                 }
                 if (obj is bool)
                 {
-                    return (long)global::System.Convert.ToInt32(((bool)obj));
+                    return global::System.Convert.ToInt32((bool)obj);
                 }
                 string s = obj as string;
                 if (s != null)
@@ -307,24 +303,23 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
                 object obj = this.value;
                 if (obj is short)
                 {
-                    return global::System.Convert.ToBoolean(((short)obj));
+                    return global::System.Convert.ToBoolean((short)obj);
                 }
                 if (obj is int)
                 {
-                    return global::System.Convert.ToBoolean(((int)obj));
+                    return global::System.Convert.ToBoolean((int)obj);
                 }
                 if (obj is long)
                 {
-                    return global::System.Convert.ToBoolean(((long)obj));
+                    return global::System.Convert.ToBoolean((long)obj);
                 }
                 if (obj is float)
                 {
-                    return global::System.Convert.ToBoolean(((float)obj));
+                    return global::System.Convert.ToBoolean((float)obj);
                 }
                 if (obj is double)
                 {
-                    double number = (double)obj;
-                    return global::System.Convert.ToBoolean(number);
+                    return global::System.Convert.ToBoolean((double)obj);
                 }
                 if (obj is bool)
                 {
@@ -364,11 +359,11 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
         {
             get
             {
-                return this.localSource;
+                return this.source;
             }
             set
             {
-                this.localSource = value;
+                this.source = value;
             }
         }
 
@@ -377,7 +372,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
         /// </summary>
         public override string ToString()
         {
-            return string.Format("value: [{0}] source: {1}", this.value, this.localSource);
+            return string.Format("value: [{0}] source: {1}", this.value, this.source);
         }
     }
 }
