@@ -50,10 +50,9 @@ namespace LansaVan.Analytics.UnityWrapper.Windows
     /// </summary>
     public static async Task<object> Get(String key)
     {
-      // The core result is cast to Task<object>; any other return type throws
-      // InvalidCastException. ConfigureAwait(false) means the continuation does not resume on the
-      // caller's context, such as the Unity main thread.
-      return await ((Task<object>)CoreModulesMediator.UserCard.Get(key)).ConfigureAwait(false);
+      // ConfigureAwait(false) means the continuation does not resume on the caller's context,
+      // such as the Unity main thread.
+      return await CoreModulesMediator.UserCard.Get(key).ConfigureAwait(false);
     }
 
     /// <summary>
