@@ -10,7 +10,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Settings
     /// </summary>
     internal class StorageSettings : IStorageSettings
     {
-        private const string DatabasePath = "lansavan.db";
+        private const string DatabaseFileName = "lansavan.db";
 
         private const string UnityWindowsFolderName = "lansavan";
 
@@ -25,7 +25,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Settings
 
         public string GetDatabasePath(string appKey)
         {
-            return Path.Combine(GetDatabaseFolderPath(appKey), DatabasePath);
+            return Path.Combine(GetDatabaseFolderPath(appKey), DatabaseFileName);
         }
 
         public string GetDatabaseFolderPath(string appKey)
@@ -35,15 +35,15 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Settings
 
         public Task<string> PrepareDatabaseConnectionString(string appKey)
         {
-            String pathToDatabase = GetDatabaseFolderPath(appKey);
+            String databaseFolderPath = GetDatabaseFolderPath(appKey);
             // The folder must exist before SQLite can create the file. CreateDirectory also
             // creates missing parent folders.
-            if (!Directory.Exists(pathToDatabase))
+            if (!Directory.Exists(databaseFolderPath))
             {
-                Directory.CreateDirectory(pathToDatabase);
+                Directory.CreateDirectory(databaseFolderPath);
             }
-            String database = GetDatabasePath(appKey);
-            return Task.FromResult(string.Format(DatabaseDataSource, database));
+            String databasePath = GetDatabasePath(appKey);
+            return Task.FromResult(string.Format(DatabaseDataSource, databasePath));
         }
     }
 }

@@ -35,7 +35,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Dependencies.Migration
         {
             try
             {
-                var migrationDataFilePath = await GetSourceDatabasePath(appKey);
+                var migrationDataFilePath = await GetMigrationDataFilePath(appKey);
                 return File.Exists(migrationDataFilePath);
             }
             catch (Exception exception)
@@ -53,7 +53,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Dependencies.Migration
         {
             try
             {
-                var migrationDataFilePath = await GetSourceDatabasePath(appKey);
+                var migrationDataFilePath = await GetMigrationDataFilePath(appKey);
                 var migrationDataFileText = File.ReadAllText(migrationDataFilePath);
                 return dataParser.Parse(migrationDataFileText);
             }
@@ -64,7 +64,7 @@ namespace LansaVan.Analytics.UnityWrapper.Windows.Dependencies.Migration
             }
         }
 
-        private async Task<string> GetSourceDatabasePath(string appKey)
+        private async Task<string> GetMigrationDataFilePath(string appKey)
         {
             // Unity allows Application.persistentDataPath to be read only on the main thread, so
             // the path is built through the dispatcher.
